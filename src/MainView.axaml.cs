@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using SocialNewsApp.Services;
 using SocialNewsApp.ViewModels;
 
 namespace SocialNewsApp.Views;
