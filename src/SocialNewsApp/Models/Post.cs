@@ -1,7 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using System;
 using System.Collections.Generic;
-using System.Windows.Input;
 
 namespace SocialNewsApp.Models
 {
@@ -28,8 +28,8 @@ namespace SocialNewsApp.Models
         public string Url => Link;
         public string TimeAgo => Ago(CreatedAt);
 
-        public ICommand DetailsCommand { get; set; }
-        public ICommand VoteCommand { get; set; }
+        public IAsyncRelayCommand DetailsCommand { get; set; }
+        public IAsyncRelayCommand VoteCommand { get; set; }
 
         public static string Ago(DateTime time)
         {
