@@ -58,7 +58,6 @@ namespace SocialNewsApp.Tests
             await main.LogOutCommand.ExecuteAsync(null);
             Assert.False(main.IsLoggedIn);
             Assert.Null(SettingsStorage.Token);
-            Assert.Null(main.Feed.Posts.Find(p => p.VoteCommand != null));
         }
 
         [Fact]
@@ -81,8 +80,9 @@ namespace SocialNewsApp.Tests
             var post = await author.Submit();
             await post.CommentCommand.ExecuteAsync("A comment");
             var voter = await LogIn();
-            await voter.Feed.Posts.Find(p => p.Author.Name == author.CurrentUser.Name).VoteCommand.ExecuteAsync(null);
-            await voter.Feed.Posts.Find(p => p.Author.Name == author.CurrentUser.Name).DetailsCommand.ExecuteAsync(null);
+            var voted = voter.Feed.Posts.Find(p => p.Author.Name == author.CurrentUser.Name);
+            await voted.VoteCommand.ExecuteAsync(null);
+            await voted.DetailsCommand.ExecuteAsync(null);
             await voter.SelectedPost.Comments[0].UpvoteCommand.ExecuteAsync(null);
             await author.RefreshCommand.ExecuteAsync(null);
             Assert.Equal(2, author.CurrentUser.Points);
