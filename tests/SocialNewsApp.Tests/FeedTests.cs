@@ -55,7 +55,7 @@ namespace SocialNewsApp.Tests
             var main = await Start();
             Assert.Equal(10, main.Feed.Posts.Count);
             Assert.True(main.Feed.HasMore);
-            while (main.Feed.HasMore)
+            for (int page = 0; page < 10 && main.Feed.HasMore; page++)
                 await main.LoadMoreCommand.ExecuteAsync(null);
             Assert.Equal(12, main.Feed.Posts.Count(p => p.Title.StartsWith("Paged")));
             Assert.Equal(main.Feed.Posts.Count, main.Feed.Posts.Select(p => p.Id).Distinct().Count());

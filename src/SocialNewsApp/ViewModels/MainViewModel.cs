@@ -55,15 +55,17 @@ namespace SocialNewsApp.ViewModels
         {
             if (!await Call(async () => CurrentUser = await Api.GetCurrentUser()))
                 CurrentUser = null;
-            await Call(async () => Feed = Hook(await GetPage(0)));
+            await LoadFeed();
         }
 
         [RelayCommand]
         private async Task Sort(string order)
         {
             SortOrder = order;
-            await Call(async () => Feed = Hook(await GetPage(0)));
+            await LoadFeed();
         }
+
+        private Task LoadFeed() => Call(async () => Feed = Hook(await GetPage(0)));
 
         [RelayCommand]
         private async Task LoadMore() => await Call(async () =>
