@@ -139,11 +139,11 @@ namespace SocialNewsApp.Models
 
         public async Task UpvoteComment(int id) => (await http.PostAsync($"commentVote/{id}", null)).EnsureSuccessStatusCode();
 
-        public async Task<string> TopComment(int PostId, string text)
+        public async Task<string> TopComment(int postId, string text)
         {
             // A null naming policy sends the names as written, PostId and Text, not the camelCase
             // used elsewhere.
-            var result = await http.PostAsJsonAsync("topComment", new { PostId = PostId, Text = text }, new JsonSerializerOptions { PropertyNamingPolicy = null });
+            var result = await http.PostAsJsonAsync("topComment", new { PostId = postId, Text = text }, new JsonSerializerOptions { PropertyNamingPolicy = null });
             var s = await result.Content.ReadFromJsonAsync<Message>(jsonOptions);
             if (result.IsSuccessStatusCode)
                 return s.Msg;
@@ -151,11 +151,11 @@ namespace SocialNewsApp.Models
                 throw new Exception(s.Msg);
         }
 
-        public async Task<string> ChildComment(int ParentId, string text)
+        public async Task<string> ChildComment(int parentId, string text)
         {
             // The server-side name ParentCommentId differs from the parameter name, so this
             // property name must stay as is.
-            var result = await http.PostAsJsonAsync("childComment", new { ParentCommentId = ParentId, Text = text }, new JsonSerializerOptions { PropertyNamingPolicy = null });
+            var result = await http.PostAsJsonAsync("childComment", new { ParentCommentId = parentId, Text = text }, new JsonSerializerOptions { PropertyNamingPolicy = null });
             var s = await result.Content.ReadFromJsonAsync<Message>(jsonOptions);
             if (result.IsSuccessStatusCode)
                 return s.Msg;
